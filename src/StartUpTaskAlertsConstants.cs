@@ -6,6 +6,6 @@ namespace WebMon.StartUpTaskAlerter
         /// Relative to the application path; combined with it in
         /// StartUpTaskAlertSettings.TaskAlertListXmlPath.
         /// </summary>
-        public const string StartUpTaskAlertsXmlFile = @"Data\startuptasksalerts.xml";
+        public const string StartUpTaskAlertsXmlFile = "Data/startuptasksalerts.xml";
     }
 }
