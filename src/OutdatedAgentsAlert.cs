@@ -40,9 +40,9 @@ namespace WebMon.StartUpTaskAlerter
             {
                 // Int32.MaxValue as the record count requests every agent in one page.
                 IEnumerable<AgentInfo> agentInfos = this.agentsInfo.GetAgentsInfo(new AgentInfoColumnFilter(), new PageInfo() { RecordCount = Int32.MaxValue, StartRecord = 0 }, new SortInfo());
-                bool foundActiveOusdatedAgent = agentInfos.Any(agentInfo => agentInfo.Outdated && agentInfo.LastRequest > DateTime.Now.AddDays(-1));
+                bool foundActiveOutdatedAgent = agentInfos.Any(agentInfo => agentInfo.Outdated && agentInfo.LastRequest > DateTime.Now.AddDays(-1));
 
-                if (!foundActiveOusdatedAgent)
+                if (!foundActiveOutdatedAgent)
                 {
                     isActive = false;
                 }

@@ -74,14 +74,14 @@ namespace WebMon.StartUpTaskAlerter
         /// </summary>
         public IEnumerable<TaskAlert> GetStartUpTaskAlertList()
         {
-            TaskAlerts resourceList = null;
+            TaskAlerts startUpTaskList = null;
 
             lock (serializationLock)
             {
-                resourceList = this.TaskAlertListSerializer.Deserialize(this.TaskAlertListXmlPath);
+                startUpTaskList = this.TaskAlertListSerializer.Deserialize(this.TaskAlertListXmlPath);
             }
 
-            return from taskAlert in resourceList.TaskAlertList where taskAlert.isDismissed != true select taskAlert;
+            return from taskAlert in startUpTaskList.TaskAlertList where taskAlert.isDismissed != true select taskAlert;
         }
 
         /// <summary>
@@ -140,17 +140,17 @@ namespace WebMon.StartUpTaskAlerter
             {
                 Log.Trace.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "Enabling alert with id: {0}", id);
                 
-                TaskAlerts resourceList = this.TaskAlertListSerializer.Deserialize(this.TaskAlertListXmlPath);
+                TaskAlerts startUpTaskList = this.TaskAlertListSerializer.Deserialize(this.TaskAlertListXmlPath);
 
                 bool hasFoundItem = false;
 
-                for (int i = 0; i < resourceList.TaskAlertList.Count; ++i)
+                for (int i = 0; i < startUpTaskList.TaskAlertList.Count; ++i)
                 {
-                    if (resourceList.TaskAlertList[i].id.Equals(id))
+                    if (startUpTaskList.TaskAlertList[i].id.Equals(id))
                     {
                         hasFoundItem = true;
 
-                        if (resourceList.TaskAlertList[i].isDismissed)
+                        if (startUpTaskList.TaskAlertList[i].isDismissed)
                         {
                             Log.Trace.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "Start up task alert {0} is enabled", id);
                         }
@@ -159,13 +159,13 @@ namespace WebMon.StartUpTaskAlerter
                             Log.Trace.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "Unable to enable alert {0}, it is already enabled", id);
                         }
 
-                        resourceList.TaskAlertList[i].isDismissed = false;               
+                        startUpTaskList.TaskAlertList[i].isDismissed = false;               
                     }
                 }
 
                 if (hasFoundItem)
                 {
-                    this.TaskAlertListSerializer.Serialize(resourceList, this.TaskAlertListXmlPath);
+                    this.TaskAlertListSerializer.Serialize(startUpTaskList, this.TaskAlertListXmlPath);
                 }
                 else
                 {
